@@ -7,7 +7,7 @@ namespace VideoLite
     /// <summary>
     /// Fixed colour palette for the interface, read once from HTML hex strings.
     /// </summary>
-    internal static class C
+    internal static class Palette
     {
         static Color Hex(string h) { return ColorTranslator.FromHtml(h); }
         public static readonly Color Background = Hex("#ffffff");

@@ -142,12 +142,12 @@ namespace VideoLite
             var vid = Regex.Match(txt, @"Stream #\d+:\d+.*?: Video: .*");
             if (!dur.Success || !vid.Success) return null;
             var m = new InfoVideo();
-            m.Dur = Hms(dur.Groups[1].Value);
+            m.Duration = Hms(dur.Groups[1].Value);
             // Falls back to 1280x720 and 30 fps when these fields cannot be found. Frame rate is
             // capped at 120.
             var res = Regex.Match(vid.Value, @", (\d{2,5})x(\d{2,5})[ ,\[]");
-            m.W = res.Success ? int.Parse(res.Groups[1].Value) : 1280;
-            m.H = res.Success ? int.Parse(res.Groups[2].Value) : 720;
+            m.Width = res.Success ? int.Parse(res.Groups[1].Value) : 1280;
+            m.Height = res.Success ? int.Parse(res.Groups[2].Value) : 720;
             var fps = Regex.Match(vid.Value, @"([\d.]+) fps");
             if (!fps.Success) fps = Regex.Match(vid.Value, @"([\d.]+) tbr");
             m.Fps = fps.Success ? Math.Min(double.Parse(fps.Groups[1].Value, CI), 120) : 30;
@@ -158,19 +158,19 @@ namespace VideoLite
                 string a = aud.Value;
                 var ch = Regex.Match(a, @"(\d+) channels");
                 // An audio stream with no recognisable layout counts as two channels.
-                m.Ach = a.Contains("mono") ? 1 : a.Contains("stereo") ? 2
+                m.AudioChannels = a.Contains("mono") ? 1 : a.Contains("stereo") ? 2
                         : ch.Success ? int.Parse(ch.Groups[1].Value) : 2;
                 m.ACodec = Regex.Match(a, @"Audio: (\w+)").Groups[1].Value;
             }
-            m.HasAudio = m.Ach > 0;
+            m.HasAudio = m.AudioChannels > 0;
             var rot = Regex.Match(txt, @"rotation of (-?[\d.]+) degrees");
             // A 90 or 270 degree rotation (including negative values) swaps width and height so
             // the plan uses the displayed shape.
             if (rot.Success && Math.Abs((int)Math.Round(double.Parse(rot.Groups[1].Value, CI)) % 180) == 90)
             {
-                int tmp = m.W; m.W = m.H; m.H = tmp;
+                int tmp = m.Width; m.Width = m.Height; m.Height = tmp;
             }
-            if (m.Dur <= 0) return null;
+            if (m.Duration <= 0) return null;
             return m;
         }
 
@@ -205,10 +205,10 @@ namespace VideoLite
         public static Plan Planear(InfoVideo m, long size, Ajustes a)
         {
             var p = new Plan();
-            p.OutDur = m.Dur / a.Speed;
+            p.OutDur = m.Duration / a.Speed;
             p.Fps = Math.Min(Math.Round(m.Fps * 100) / 100, 60);
             if (p.Fps <= 0) p.Fps = 30;
-            int W = m.W, H = m.H;
+            int W = m.Width, H = m.Height;
             int lmin = Math.Min(W, H);
             if (a.Res > 0 && lmin > a.Res)
             {
@@ -218,7 +218,7 @@ namespace VideoLite
             }
             // Both dimensions are forced even because yuv420p with libx264 needs them even.
             W -= W % 2; H -= H % 2;
-            p.W = W; p.H = H;
+            p.Width = W; p.Height = H;
             // Container overhead is taken as 12 bytes per packet, counting fps video packets plus
             // 47 audio packets per second. Example: at 30 fps with audio for 60 s, that is
             // 12*77*60 = 55440 bytes.
@@ -226,8 +226,8 @@ namespace VideoLite
             // Total kbit/s is what remains of the target. For 25 MB over 60 s:
             // (25e6-55440)*8/60/1000 ≈ 3326.
             double total = Math.Max(0, a.TargetMB * 1e6 - overhead) * 8 / p.OutDur / 1000;
-            double srcK = size * 8.0 / m.Dur / 1000;
-            double areaK = (double)W * H / ((double)m.W * m.H);
+            double srcK = size * 8.0 / m.Duration / 1000;
+            double areaK = (double)W * H / ((double)m.Width * m.Height);
             // The cap is 90% of the source bitrate, scaled down by the pixel ratio and up by
             // speed, so a generous target does not inflate the file beyond the source.
             double cap = srcK * Math.Min(1.0, areaK) * a.Speed * 0.9;
@@ -235,18 +235,18 @@ namespace VideoLite
             if (p.Capped) total = cap;
             if (m.HasAudio)
             {
-                if (total >= 600) p.AK = 128;
-                else if (total >= 250) p.AK = 96;
-                else if (total >= 120) p.AK = 64;
-                else { p.AK = 40; p.Mono = true; }
+                if (total >= 600) p.AudioKbps = 128;
+                else if (total >= 250) p.AudioKbps = 96;
+                else if (total >= 120) p.AudioKbps = 64;
+                else { p.AudioKbps = 40; p.Mono = true; }
             }
-            // Video gets 96% of the remainder as a margin against rate overshoot. EstMB divides by
+            // Video gets 96% of the remainder as a margin against rate overshoot. EstimatedMegabytes divides by
             // 0.96 to count it back.
-            int vk = (int)Math.Floor((total - p.AK) * 0.96);
-            p.VK = vk;
-            p.VsSource = srcK > 0 ? (vk + p.AK) / (srcK * Math.Min(1.0, areaK) * a.Speed) : 0;
-            p.Bpp = vk * 1000.0 / (W * H * p.Fps);
-            p.EstMB = (vk / 0.96 + p.AK) * p.OutDur / 8 / 1000 + overhead / 1e6;
+            int vk = (int)Math.Floor((total - p.AudioKbps) * 0.96);
+            p.VideoKbps = vk;
+            p.VsSource = srcK > 0 ? (vk + p.AudioKbps) / (srcK * Math.Min(1.0, areaK) * a.Speed) : 0;
+            p.BitsPerPixel = vk * 1000.0 / (W * H * p.Fps);
+            p.EstimatedMegabytes = (vk / 0.96 + p.AudioKbps) * p.OutDur / 8 / 1000 + overhead / 1e6;
             // 921600 is 1280*720 pixels. Frames up to that size use the slower preset.
             p.Preset = (long)W * H <= 921600 ? "slow" : "medium";
             p.TooSmall = vk < 16;
@@ -260,13 +260,13 @@ namespace VideoLite
         {
             // Suggests a size from 0.08 bits per pixel per frame plus 128k audio. It is capped at
             // 80% of the source size and never goes below 1 MB.
-            double w = m.W, h = m.H;
+            double w = m.Width, h = m.Height;
             double lmin = Math.Min(w, h);
             if (a.Res > 0 && lmin > a.Res) { double k0 = a.Res / lmin; w *= k0; h *= k0; }
             double fps = Math.Min(m.Fps > 0 ? m.Fps : 30, 60);
             double vk = 0.08 * w * h * fps / 1000;
             double outKb = vk + (m.HasAudio ? 128 : 0);
-            double est = outKb * (m.Dur / a.Speed) / 8000;
+            double est = outKb * (m.Duration / a.Speed) / 8000;
             return Math.Max(1, Math.Min(Math.Round(est), Math.Max(1, Math.Round(size / 1e6 * 0.8))));
         }
 
@@ -274,10 +274,10 @@ namespace VideoLite
         public static string Calidad(Plan p, out int nivel)
         {
             if (p.VsSource >= 0.6) { nivel = 2; return "Parecida al original"; }
-            if (p.Bpp >= 0.08) { nivel = 2; return "Muy buena"; }
-            if (p.Bpp >= 0.045) { nivel = 2; return "Buena"; }
-            if (p.Bpp >= 0.025) { nivel = 1; return "Aceptable"; }
-            if (p.Bpp >= 0.012) { nivel = 0; return "Baja"; }
+            if (p.BitsPerPixel >= 0.08) { nivel = 2; return "Muy buena"; }
+            if (p.BitsPerPixel >= 0.045) { nivel = 2; return "Buena"; }
+            if (p.BitsPerPixel >= 0.025) { nivel = 1; return "Aceptable"; }
+            if (p.BitsPerPixel >= 0.012) { nivel = 0; return "Baja"; }
             nivel = 0; return "Muy baja";
         }
 
@@ -315,10 +315,10 @@ namespace VideoLite
             try
             {
                 bool? invert = false; // null = no se pudo analizar; true/false = resultado
-                if (m.HasAudio && m.Ach >= 2 && (a.Fix || p.Mono))
+                if (m.HasAudio && m.AudioChannels >= 2 && (a.Fix || p.Mono))
                 {
                     progreso(0, "Revisando el audio…");
-                    invert = FaseInvertida(input, m.Dur);
+                    invert = FaseInvertida(input, m.Duration);
                     if (Cancelado) throw new OperationCanceledException();
                 }
                 bool invertido = invert == true;
@@ -339,7 +339,7 @@ namespace VideoLite
                 if (a.Speed != 1) af.Add("atempo=" + v);
                 var vf = new List<string>();
                 if (a.Speed != 1) vf.Add("setpts=PTS/" + v);
-                vf.Add("scale=" + p.W + ":" + p.H);
+                vf.Add("scale=" + p.Width + ":" + p.Height);
                 vf.Add("fps=" + p.Fps.ToString(CI));
                 vf.Add("format=yuv420p");
                 Func<int, List<string>> baseArgs = vk => new List<string>
@@ -363,14 +363,14 @@ namespace VideoLite
                         double frac = Math.Min(1, us / 1e6 / p.OutDur);
                         progreso(baseP + wgt * frac, label + " · " + Math.Round(frac * 100) + " %");
                     };
-                var args1 = baseArgs(p.VK);
+                var args1 = baseArgs(p.VideoKbps);
                 // Pass 1 only gathers statistics, so it drops audio and writes to the null muxer.
                 args1.AddRange(new[] { "-pass", "1", "-an", "-f", "null", "NUL" });
                 progreso(0.01, "Pasada 1 de 2…");
                 int rc = Ejecutar(args1, vale, prog(0, 0.3, "Pasada 1 de 2"));
                 if (Cancelado) throw new OperationCanceledException();
                 if (rc != 0) throw new Exception(UltimoError(errs));
-                int vk = p.VK;
+                int vk = p.VideoKbps;
                 long size = 0;
                 // Pass 2 is re-encoded up to four times while the file exceeds the target. It
                 // stops early once the video bitrate reaches 16k.
@@ -380,7 +380,7 @@ namespace VideoLite
                     args2.AddRange(new[] { "-pass", "2" });
                     if (m.HasAudio)
                     {
-                        args2.AddRange(new[] { "-map", "0:a:0", "-c:a", "aac", "-b:a", p.AK + "k" });
+                        args2.AddRange(new[] { "-map", "0:a:0", "-c:a", "aac", "-b:a", p.AudioKbps + "k" });
                         if (mono) args2.AddRange(new[] { "-ac", "1" });
                         if (af.Count > 0) args2.AddRange(new[] { "-af", string.Join(",", af) });
                     }
@@ -393,7 +393,7 @@ namespace VideoLite
                     if (size <= p.TargetB || intento == 4 || vk <= 16) break;
                     // Estimated non-video bytes: audio at 103% of its nominal rate (kbit/s*125 =
                     // bytes/s) plus container overhead.
-                    double overshoot = p.AK * 1.03 * p.OutDur * 125 + p.OverheadB;
+                    double overshoot = p.AudioKbps * 1.03 * p.OutDur * 125 + p.OverheadB;
                     double videoDel = Math.Max(1, size - overshoot);
                     double video = Math.Max(1, p.TargetB * 0.98 - overshoot);
                     // Video bitrate is scaled by the ratio of wanted to measured video bytes,
