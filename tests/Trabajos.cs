@@ -153,6 +153,8 @@ namespace VideoLite.Tests {
     [Fact]
     public void Comprime() {
       string ruta = Clip("clip.mp4", "testsrc=size=320x240:duration=3", "sine=duration=3");
+      string pases = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "VideoLite")).FullName;
+      var antes = Directory.GetFiles(pases);
       Abrir();
       Agregar(ruta);
       Comprimir();
@@ -161,7 +163,7 @@ namespace VideoLite.Tests {
       Assert.Equal(salida, it.Salida);
       Assert.InRange(new FileInfo(salida).Length, 1, it.Plan.TargetB);
       Assert.Equal(new[] { salida }, Directory.GetFiles(carpeta));
-      Assert.Empty(Directory.GetFiles(Path.Combine(Path.GetTempPath(), "VideoLite")));
+      Assert.Equal(antes, Directory.GetFiles(pases));
       Assert.Equal(Path.Combine(carpeta, "clip-lite (2).mp4"),
                    Motor.Comprimir(ruta, it.Info, it.Plan, new Ajustes(), carpeta, (f, t) => { }, out _));
 
