@@ -459,9 +459,9 @@ namespace VideoLite {
       // analysed video every preset stays enabled.
       foreach (var rb in radiosRes) {
         int res = (int)rb.Tag; rb.Enabled = !trabajando && (res == 0 || res < topMin);
-        // A checked preset that becomes disabled falls back to "Original". That radio's
+        // A checked preset that the videos are too small for falls back to "Original". That radio's
         // CheckedChanged handler then sets aj.Res to 0 and calls Cambio.
-        if (!rb.Enabled && rb.Checked && res != 0) radiosRes[0].Checked = true;
+        if (res >= topMin && rb.Checked && res != 0) radiosRes[0].Checked = true;
       }
       foreach (var rb in radiosVel) rb.Enabled = !trabajando;
 

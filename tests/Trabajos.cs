@@ -148,6 +148,11 @@ namespace VideoLite.Tests {
       Assert.Equal(new[] { 638, 360 }, new[] { it.Plan.Width, it.Plan.Height });
       Assert.Equal(it.Info.Duration / 2, it.Plan.OutDur);
       Assert.EndsWith("sale 638×360, dura 1 s", it.ListViewEntry.SubItems[4].Text);
+      // Compressing disables the radios, but the chosen resolution still holds.
+      Comprimir();
+      Assert.True(res[4].Checked);
+      var salida = Motor.Analizar(it.Salida);
+      Assert.Equal(new[] { 638, 360 }, new[] { salida.Width, salida.Height });
     }
 
     [Fact]
