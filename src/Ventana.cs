@@ -477,7 +477,8 @@ namespace VideoLite {
         if (it.Estado == "error") { sub[4].Text = it.Error; it.ListViewEntry.ForeColor = Palette.Danger; continue; }
         if (it.Estado == "hecho" || it.Estado == "trabajando") continue;
         if (it.Info == null) continue;
-        it.Plan = Motor.Planear(it.Info, it.Size, aj);
+        // While compressing, the queue keeps the plans it started with.
+        if (!trabajando || it.Plan == null) it.Plan = Motor.Planear(it.Info, it.Size, aj);
         // A video that doesn't fit is left out of the totals and of listos. aguna records it so
         // the summary can say the size is too small.
         if (it.Plan.TooSmall) { sub[2].Text = "no cabe"; sub[3].Text = "sube el tamaño"; sub[4].Text = ""; aguna = true; continue; }
