@@ -186,7 +186,7 @@ namespace VideoLite {
       barraTam = new TrackBar { Minimum = 0, Maximum = 1000, TickStyle = TickStyle.None, Width = 220,
                                 BackColor = Palette.Surface, Margin = new Padding(0, 4, 8, 0) };
       barraTam.Scroll += (s, e) => { if (!actualizandoTam) PonerTam(DesdeBarra(barraTam.Value), true); };
-      tam = new NumericUpDown { DecimalPlaces = 1, Minimum = 0.5m, Maximum = 100000, Increment = 1, Width = 90,
+      tam = new NumericUpDown { DecimalPlaces = 1, Minimum = 0.5m, Maximum = (decimal)Motor.MaxMB, Increment = 1, Width = 90,
                                 TextAlign = HorizontalAlignment.Right, Font = fBold, Margin = new Padding(0, 4, 4, 0) };
       tam.ValueChanged += (s, e) => { if (!actualizandoTam) PonerTam((double)tam.Value, true); };
       filaTam.Controls.Add(barraTam); filaTam.Controls.Add(tam);
@@ -420,7 +420,7 @@ namespace VideoLite {
       mb = mb < 10 ? Math.Round(mb * 10) / 10 : Math.Round(mb);
       // Keeps the size inside tam's Minimum and Maximum, because assigning an out-of-range Value
       // to a NumericUpDown throws.
-      mb = Math.Max(0.5, Math.Min(100000, mb));
+      mb = Math.Max(0.5, Math.Min(Motor.MaxMB, mb));
       if (delUsuario) auto = false;
       aj.TargetMB = mb;
       // Setting tam.Value and barraTam.Value raises their change events. The flag makes those
