@@ -466,7 +466,7 @@ namespace VideoLite {
       foreach (var rb in radiosVel) rb.Enabled = !trabajando;
 
       double totalAntes = 0, totalDespues = 0; int listos = 0;
-      Plan ejemplo = null; bool aguna = false;
+      Plan ejemplo = null; bool algunaNoCabe = false;
       lista.BeginUpdate();
       foreach (var it in items) {
         var sub = it.ListViewEntry.SubItems;
@@ -479,9 +479,9 @@ namespace VideoLite {
         if (it.Info == null) continue;
         // While compressing, the queue keeps the plans it started with.
         if (!trabajando || it.Plan == null) it.Plan = Motor.Planear(it.Info, it.Size, aj);
-        // A video that doesn't fit is left out of the totals and of listos. aguna records it so
+        // A video that doesn't fit is left out of the totals and of listos. algunaNoCabe records it so
         // the summary can say the size is too small.
-        if (it.Plan.TooSmall) { sub[2].Text = "no cabe"; sub[3].Text = "sube el tamaño"; sub[4].Text = ""; aguna = true; continue; }
+        if (it.Plan.TooSmall) { sub[2].Text = "no cabe"; sub[3].Text = "sube el tamaño"; sub[4].Text = ""; algunaNoCabe = true; continue; }
         sub[2].Text = "≈ " + Mb(it.Plan.EstimatedMegabytes * 1e6); sub[3].Text = Motor.Calidad(it.Plan, out _);
         sub[4].Text = "por comprimir · sale " + it.Plan.Width + "×" + it.Plan.Height + (aj.Speed != 1 ? ", dura " + Dur(it.Plan.OutDur) : "");
         it.ListViewEntry.ForeColor = Palette.Ink;
@@ -498,17 +498,17 @@ namespace VideoLite {
       // The real result is shown only when nothing is waiting and every item that isn't an error
       // is done with its output still on disk. It uses the actual file sizes, not the estimate.
       if (listos == 0 && hechos.Count > 0 && items.Count(i => i.Estado != "error") == hechos.Count) {
-        double mbAntes = hechos.Sum(i => i.Size), mbDespues = hechos.Sum(i => new FileInfo(i.Salida).Length);
-        estGrande.Text = Mb(mbDespues) + (hechos.Count > 1 ? " en total" : "");
-        estLinea1.Text = "Antes: " + Mb(mbAntes) + " · " + Math.Round((1 - mbDespues / mbAntes) * 100) + " % menos";
+        double bytesAntes = hechos.Sum(i => i.Size), bytesDespues = hechos.Sum(i => new FileInfo(i.Salida).Length);
+        estGrande.Text = Mb(bytesDespues) + (hechos.Count > 1 ? " en total" : "");
+        estLinea1.Text = "Antes: " + Mb(bytesAntes) + " · " + Math.Round((1 - bytesDespues / bytesAntes) * 100) + " % menos";
         estLinea2.Text = "Doble clic en un video para verlo en su carpeta.";
         estLinea2.ForeColor = Palette.InkSecondary;
       } else if (listos == 0) {
         estGrande.Text = "";
-        estLinea1.Text = items.Count == 0 ? "Agrega un video para ver cuánto pesará." : (aguna ? "El tamaño elegido es demasiado pequeño para estos videos." : "Analizando…");
+        estLinea1.Text = items.Count == 0 ? "Agrega un video para ver cuánto pesará." : (algunaNoCabe ? "El tamaño elegido es demasiado pequeño para estos videos." : "Analizando…");
         estLinea2.Text = "";
       } else {
-        int colorK; string calidad = Motor.Calidad(ejemplo, out colorK);
+        int nivel; string calidad = Motor.Calidad(ejemplo, out nivel);
         // For example, 100 MB down to 25 MB gives 75 % less. Zero or negative savings show "casi
         // igual".
         int ahorro = (int)Math.Round((1 - totalDespues / totalAntes) * 100);
@@ -518,9 +518,9 @@ namespace VideoLite {
         // source (VsSource < 0.6), and not when 360p is already chosen.
         estLinea2.Text = "Calidad esperada: " + calidad + (ejemplo.BitsPerPixel < 0.025 && ejemplo.VsSource < 0.6 && aj.Res != 360
           ? " — baja la resolución para que se vea más nítido." : "");
-        // colorK 2 shows the accent colour, 1 shows amber, and anything else shows the danger
+        // nivel 2 shows the accent colour, 1 shows amber, and anything else shows the danger
         // colour.
-        estLinea2.ForeColor = colorK == 2 ? Palette.AccentText : (colorK == 1 ? Palette.Amber : Palette.Danger);
+        estLinea2.ForeColor = nivel == 2 ? Palette.AccentText : (nivel == 1 ? Palette.Amber : Palette.Danger);
       }
 
       // This filter must match the queue built in Iniciar. Otherwise the button count and the
