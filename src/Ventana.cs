@@ -216,8 +216,7 @@ namespace VideoLite {
 
       col.Controls.Add(Leyenda("Velocidad de reproducción"));
       var filaVel = new FlowLayoutPanel { AutoSize = true, WrapContents = true, Margin = new Padding(0) };
-      foreach (double v in new double[] { 0.5, 1, 1.5, 2 }) {
-        double velocidad = v;
+      foreach (double velocidad in new double[] { 0.5, 1, 1.5, 2 }) {
         // The invariant culture always shows ".", as in "×1.5", whatever the system locale.
         var rb = new RadioButton { Text = "×" + velocidad.ToString(CI), Tag = velocidad, AutoSize = true,
                                    Checked = velocidad == 1, Margin = new Padding(0, 0, 10, 0) };
@@ -369,11 +368,10 @@ namespace VideoLite {
         foreach (var it in nuevos) {
           InfoVideo info = null;
           try { info = Motor.Analizar(it.Ruta); } catch { }
-          var cap = it;
           BeginInvoke((Action)(() => {
-            cap.Info = info;
-            cap.Estado = info == null ? "error" : "listo";
-            if (info == null) cap.Error = "No parece un video que se pueda leer.";
+            it.Info = info;
+            it.Estado = info == null ? "error" : "listo";
+            if (info == null) it.Error = "No parece un video que se pueda leer.";
             // In auto mode every new analysis can change the recommended size, so it is
             // recalculated each time.
             if (auto) AplicarAuto(); else Refrescar();
