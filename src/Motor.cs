@@ -351,7 +351,7 @@ namespace VideoLite
                 };
                 var errs = new List<string>();
                 // Only the last 200 stderr lines are kept, for error reporting.
-                Action<string> vale = l => { lock (errs) { errs.Add(l); if (errs.Count > 200) errs.RemoveAt(0); } };
+                Action<string> guardarErr = l => { lock (errs) { errs.Add(l); if (errs.Count > 200) errs.RemoveAt(0); } };
                 Func<double, double, string, Action<string>> prog = (baseP, wgt, label) =>
                     l =>
                     {
@@ -367,7 +367,7 @@ namespace VideoLite
                 // Pass 1 only gathers statistics, so it drops audio and writes to the null muxer.
                 args1.AddRange(new[] { "-pass", "1", "-an", "-f", "null", "NUL" });
                 progreso(0.01, "Pasada 1 de 2…");
-                int rc = Ejecutar(args1, vale, prog(0, 0.3, "Pasada 1 de 2"));
+                int rc = Ejecutar(args1, guardarErr, prog(0, 0.3, "Pasada 1 de 2"));
                 if (Cancelado) throw new OperationCanceledException();
                 if (rc != 0) throw new Exception(UltimoError(errs));
                 int vk = p.VideoKbps;
@@ -385,7 +385,7 @@ namespace VideoLite
                         if (af.Count > 0) args2.AddRange(new[] { "-af", string.Join(",", af) });
                     }
                     args2.AddRange(new[] { "-movflags", "+faststart", "-y", work });
-                    rc = Ejecutar(args2, vale, prog(0.3, 0.7, intento == 1 ? "Pasada 2 de 2"
+                    rc = Ejecutar(args2, guardarErr, prog(0.3, 0.7, intento == 1 ? "Pasada 2 de 2"
                                                               : "Ajustando el tamaño (intento " + intento + ")"));
                     if (Cancelado) throw new OperationCanceledException();
                     if (rc != 0) throw new Exception(UltimoError(errs));
@@ -393,13 +393,13 @@ namespace VideoLite
                     if (size <= p.TargetB || intento == 4 || vk <= 16) break;
                     // Estimated non-video bytes: audio at 103% of its nominal rate (kbit/s*125 =
                     // bytes/s) plus container overhead.
-                    double overshoot = p.AudioKbps * 1.03 * p.OutDur * 125 + p.OverheadB;
-                    double videoDel = Math.Max(1, size - overshoot);
-                    double video = Math.Max(1, p.TargetB * 0.98 - overshoot);
+                    double nonVideo = p.AudioKbps * 1.03 * p.OutDur * 125 + p.OverheadB;
+                    double measuredVideo = Math.Max(1, size - nonVideo);
+                    double wantedVideo = Math.Max(1, p.TargetB * 0.98 - nonVideo);
                     // Video bitrate is scaled by the ratio of wanted to measured video bytes,
                     // aiming at 98% of the target. Example: 30 MB produced against 25 MB scales it
                     // by about 0.8.
-                    vk = Math.Max(16, (int)Math.Floor(vk * video / videoDel));
+                    vk = Math.Max(16, (int)Math.Floor(vk * wantedVideo / measuredVideo));
                 }
                 if (size > p.TargetB)
                     nota = "No cupo en " + FormatSize(p.TargetB) + ": quedó en " + FormatSize(size)
@@ -410,10 +410,10 @@ namespace VideoLite
             finally
             {
                 try { if (File.Exists(work)) File.Delete(work); } catch (Exception) { }
-                foreach (string ext in new[] { passlog + "-0.log", passlog + "-0.log.mbtree",
+                foreach (string log in new[] { passlog + "-0.log", passlog + "-0.log.mbtree",
                          passlog + "-0.log.temp", passlog + "-0.log.mbtree.temp" })
                 {
-                    try { if (File.Exists(ext)) File.Delete(ext); } catch (Exception) { }
+                    try { if (File.Exists(log)) File.Delete(log); } catch (Exception) { }
                 }
             }
         }
