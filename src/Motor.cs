@@ -284,9 +284,9 @@ namespace VideoLite
         // ---- FormatSize ----
         public static string FormatSize(double bytes)
         {
-            if (bytes < 1e6) return System.Math.Round(bytes / 1000).ToString(CI) + " KB";
+            if (bytes < 1e6) return Math.Round(bytes / 1000).ToString(CI) + " KB";
             double mb = bytes / 1e6;
-            return (mb >= 100 ? System.Math.Round(mb).ToString(CI) : mb.ToString("0.0", CI)) + " MB";
+            return (mb >= 100 ? Math.Round(mb).ToString(CI) : mb.ToString("0.0", CI)) + " MB";
         }
 
         // ---- NombreLibre ----
