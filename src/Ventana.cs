@@ -42,13 +42,13 @@ namespace VideoLite {
 
     public Ventana() {
       // Bahnschrift is used only if it is installed. Otherwise headings use Segoe UI.
-      string lat = FontFamily.Families.Any(f => f.Name == "Bahnschrift") ? "Bahnschrift" : "Segoe UI";
+      string familiaTitulos = FontFamily.Families.Any(f => f.Name == "Bahnschrift") ? "Bahnschrift" : "Segoe UI";
       fBase   = new Font("Segoe UI", 10f);
       fBold   = new Font("Segoe UI Semibold", 10f);
       fChico  = new Font("Segoe UI", 9f);
-      fSec    = new Font(lat == "Bahnschrift" ? "Bahnschrift SemiBold" : "Segoe UI Semibold", 12f);
-      fTitulo = new Font(lat == "Bahnschrift" ? "Bahnschrift SemiBold" : "Segoe UI Semibold", 18f);
-      fGrande = new Font(lat == "Bahnschrift" ? "Bahnschrift SemiBold" : "Segoe UI Semibold", 26f);
+      fSec    = new Font(familiaTitulos == "Bahnschrift" ? "Bahnschrift SemiBold" : "Segoe UI Semibold", 12f);
+      fTitulo = new Font(familiaTitulos == "Bahnschrift" ? "Bahnschrift SemiBold" : "Segoe UI Semibold", 18f);
+      fGrande = new Font(familiaTitulos == "Bahnschrift" ? "Bahnschrift SemiBold" : "Segoe UI Semibold", 26f);
 
       Text = "Video Lite · by ZalreMex";
       Font = fBase;
