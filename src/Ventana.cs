@@ -456,10 +456,10 @@ namespace VideoLite {
       // if it is strictly smaller. With a 1280×720 video, 1080p and 720p are disabled. With no
       // analysed video every preset stays enabled.
       foreach (var rb in radiosRes) {
-        int res = (int)rb.Tag; rb.Enabled = !trabajando && (res == 0 || res < topMin);
+        int res = (int)rb.Tag; bool cabe = res == 0 || res < topMin; rb.Enabled = !trabajando && cabe;
         // A checked preset that the videos are too small for falls back to "Original". That radio's
         // CheckedChanged handler then sets aj.Res to 0 and calls Cambio.
-        if (res >= topMin && rb.Checked && res != 0) radiosRes[0].Checked = true;
+        if (!cabe && rb.Checked) radiosRes[0].Checked = true;
       }
       foreach (var rb in radiosVel) rb.Enabled = !trabajando;
 
